@@ -1,0 +1,371 @@
+using System.Collections.Generic;
+using System.Linq;
+using CubeBall.Tools;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.Networking;
+using UnityEngine.SceneManagement;
+using static CubeBall.Tools.Constants;
+
+namespace CubeBall.NetworkMatch
+{
+    public class CustomNetworkLobbyManager : NetworkLobbyManager
+    {
+        public static CustomNetworkLobbyManager Instance;
+
+        public bool ResetBall { get; private set; }
+        public bool MultiBall { get; private set; }
+        public bool AccelerateBall { get; private set; }
+        public int ArenaId { get; private set; }
+
+        public float BallSpeed { get; private set; }
+
+        public GameObject AIPlayerPrefab;
+
+        public int[] PlayerPerFace = EMPTY_PLAYER_PER_FACE;
+
+        public UnityEvent OnLobbyClientConnected = new UnityEvent();
+        public UnityEvent OnLobbyClientDisconnected = new UnityEvent();
+
+        public string SmallArenaScene = "SmallGameScene";
+        public string BigArenaScene = "BigGameScene";
+
+        /// <summary>
+        /// Skips empty lobby slots. Each lobby player object is expected to carry a
+        /// LobbyPlayerController.
+        /// </summary>
+        public IEnumerable<LobbyPlayerController> LobbyPlayers => lobbySlots
+            .Where(lobbyPlayer => lobbyPlayer != null)
+            .Select(lobbyPlayer => lobbyPlayer.GetComponent<LobbyPlayerController>());
+
+        public override void OnLobbyClientConnect(NetworkConnection conn)
+        {
+            base.OnLobbyClientConnect(conn);
+
+            OnLobbyClientConnected.Invoke();
+        }
+
+        public override void OnLobbyClientDisconnect(NetworkConnection conn)
+        {
+            base.OnLobbyClientDisconnect(conn);
+
+            OnLobbyClientDisconnected.Invoke();
+        }
+
+        public override void OnStopServer()
+        {
+            base.OnStopServer();
+            // Assigns the shared array back rather than a fresh one, so any earlier writes through
+            // PlayerPerFace stay in it.
+            PlayerPerFace = EMPTY_PLAYER_PER_FACE;
+        }
+
+        public override void OnStartServer()
+        {
+            base.OnStartServer();
+
+            var networkDiscovery = gameObject.GetComponent<NetworkDiscovery>();
+            networkDiscovery.Initialize();
+            networkDiscovery.StartAsServer();
+        }
+
+        public override bool OnLobbyServerSceneLoadedForPlayer(GameObject lobbyPlayer, GameObject gamePlayer)
+        {
+            var playerSlotId = lobbyPlayer.GetComponent<NetworkLobbyPlayer>().slot;
+
+            // A player with no face gets face id -1. Returning true lets the lobby player be
+            // replaced by the game player.
+            var faceId = FindPlayerFaceId(playerSlotId);
+
+            var gamePlayerToFace = gamePlayer.GetComponent<NetworkPlayerInitializer>();
+            gamePlayerToFace.NetworkFaceId = faceId;
+
+            return true;
+        }
+
+        public override void OnLobbyServerSceneChanged(string sceneName)
+        {
+            base.OnLobbyServerSceneChanged(sceneName);
+
+            // Coming back to the lobby re-raises the connected event for server-side listeners.
+            // Loading any other scene spawns the AI opponents for that match.
+            if (sceneName == lobbyScene)
+            {
+                InitLobbySceneOnServer();
+            }
+            else
+            {
+                SpawnAIPlayers();
+            }
+        }
+
+        public override void OnLobbyClientSceneChanged(NetworkConnection conn)
+        {
+            base.OnLobbyClientSceneChanged(conn);
+
+            if (SceneManager.GetActiveScene().name == lobbyScene)
+            {
+                // When a client lands back in the lobby, the local player asks the server to send
+                // all options and face assignments again.
+                LobbyPlayerController.LocalLobbyPlayerInstance.CallCmdUpdateGameOptionsOnClients();
+            }
+        }
+
+        public override void OnLobbyServerPlayersReady()
+        {
+            // Arena 0 loads the small scene and arena 1 the big one. Any other id falls back to
+            // playScene.
+            var gameSceneName = GetSceneNameForArenaId(ArenaId);
+
+            ServerChangeScene(gameSceneName);
+        }
+
+        public override void OnLobbyServerDisconnect(NetworkConnection conn)
+        {
+            // Clears every face still held by a slot that no longer has a lobby player. The update
+            // goes out before the base call runs.
+            PlayerPerFace
+                .Where(playerSlotId => playerSlotId >= 0 && !lobbySlots.Any(lp => lp != null && lp.slot == playerSlotId))
+                .ForEach(playerSlotId =>
+                {
+                    RemovePlayerFromFaces(playerSlotId, -1);
+                });
+
+            UpdatePlayerPerFaceOnClients();
+
+            base.OnLobbyServerDisconnect(conn);
+        }
+
+        void Start()
+        {
+            // The static Instance points at whichever manager ran Start last. Match options are
+            // reset to their defaults before the lobby scene loads.
+            Instance = this;
+            PlayerPerFace = EMPTY_PLAYER_PER_FACE;
+            ResetBall = true;
+            MultiBall = false;
+            AccelerateBall = false;
+            BallSpeed = 5f;
+            ArenaId = 0;
+
+            SceneManager.LoadScene(lobbyScene);
+        }
+
+        void InitLobbySceneOnServer()
+        {
+            OnLobbyClientConnected.Invoke();
+        }
+
+        void SpawnAIPlayers()
+        {
+            for (byte faceToCheck = 0; faceToCheck < PlayerPerFace.Length; faceToCheck++)
+            {
+                // Only AI faces spawn an opponent. Empty faces and player faces are skipped.
+                if (PlayerPerFace[faceToCheck] != -2 && PlayerPerFace[faceToCheck] != -3 && PlayerPerFace[faceToCheck] != -4)
+                {
+                    continue;
+                }
+
+                var aiInstance = Instantiate(AIPlayerPrefab);
+                var aiPlayerInitializer = aiInstance.GetComponent<NetworkAIInitializer>();
+
+                aiPlayerInitializer.NetworkFaceId = faceToCheck;
+                // A lower precision value goes with a harder AI: easy 2.5, medium 2, hard 1.5.
+                aiPlayerInitializer.NetworkPrecision = PlayerPerFace[faceToCheck] == -2 ? 2.5f
+                                                        : PlayerPerFace[faceToCheck] == -3 ? 2f : 1.5f;
+
+                NetworkServer.Spawn(aiInstance);
+            }
+        }
+
+        void UpdatePlayerPerFaceOnClients()
+        {
+            var playerStringPerFace = PlayerPerFace.Select(player => player == -1 ? "Empty"
+                                                                     : player == -2 ? "AI\n(easy)"
+                                                                     : player == -3 ? "AI\n(medium)"
+                                                                     : player == -4 ? "AI\n(hard)"
+                                                                     : $"Player {player + 1}")
+                                                    .ToArray();
+
+            LobbyPlayers.ForEach(lp => lp.CallRpcPlayerPerFaceChanged(playerStringPerFace));
+        }
+
+        public void ToggleSpectatorMode(int playerSlotId)
+        {
+            // The default replacement -1 leaves the player's face empty. If the player held no
+            // face, nothing changes, but clients are still updated.
+            RemovePlayerFromFaces(playerSlotId, -1);
+            UpdatePlayerPerFaceOnClients();
+        }
+
+        public void ToggleResetBall(bool resetBall)
+        {
+            ResetBall = resetBall;
+
+            LobbyPlayers.ForEach(lp => lp.CallRpcResetBallChanged(resetBall));
+        }
+
+        public void ToggleMultiBall(bool multiball)
+        {
+            MultiBall = multiball;
+
+            LobbyPlayers.ForEach(lp => lp.CallRpcMultiBallChanged(multiball));
+        }
+
+        internal void ToggleAccelerateBall(bool accelerateBall)
+        {
+            AccelerateBall = accelerateBall;
+
+            LobbyPlayers.ForEach(lp => lp.CallRpcAccelerateBallChanged(accelerateBall));
+        }
+
+        public void ToggleArenaId()
+        {
+            // The arena flips between 0 and 1 only.
+            ArenaId = ArenaId == 0 ? 1 : 0;
+
+            LobbyPlayers.ForEach(lp => lp.CallRpcArenaIdChanged(ArenaId));
+        }
+
+        public void ChangeBallSpeed(float newSpeed)
+        {
+            BallSpeed = newSpeed;
+
+            LobbyPlayers.ForEach(lp => lp.CallRpcBallSpeedChanged(newSpeed));
+        }
+
+        string GetSceneNameForArenaId(int arenaId)
+        {
+            switch (arenaId)
+            {
+                case 1:
+                    return BigArenaScene;
+                case 0:
+                    return SmallArenaScene;
+                default:
+                    return playScene;
+            }
+        }
+
+        public void ToggleFace(Constants.Face face, int playerSlotId)
+        {
+            // Face codes: -1 is an empty face, -2, -3 and -4 are easy, medium and hard AI, and 0
+            // or more is the slot of the player on that face. Each click on a non-player face
+            // moves it one step along empty, easy, medium, hard, then gives it to the clicking
+            // player.
+            switch (PlayerPerFace[(int)face])
+            {
+                case -1: //Toggle PlayerPerFace State on click
+                    PlayerPerFace[(int)face] = -2;
+                    break;
+                case -2:
+                    PlayerPerFace[(int)face] = -3;
+                    break;
+                case -3:
+                    PlayerPerFace[(int)face] = -4;
+                    break;
+                case -4:
+                    // The clicker leaves any face they held, so that face becomes empty and one
+                    // player never holds two faces.
+                    RemovePlayerFromFaces(playerSlotId);
+                    PlayerPerFace[(int)face] = playerSlotId;
+                    break;
+                default: //player
+                    // Clicking your own face does nothing. Taking another player's face swaps the
+                    // two of them. If the clicker held no face, the previous player is left
+                    // without one.
+                    if (PlayerPerFace[(int)face] != playerSlotId && PlayerPerFace[(int)face] >= 0)
+                    {
+                        int previousPlayerId = PlayerPerFace[(int)face];
+                        RemovePlayerFromFaces(playerSlotId, playerToUseInstead: previousPlayerId);
+                        PlayerPerFace[(int)face] = playerSlotId;
+                    }
+                    break;
+            }
+
+            UpdatePlayerPerFaceOnClients();
+        }
+
+        public void AssignPlayerToFirstAvailableFace(NetworkLobbyPlayer lobbyPlayer)
+        {
+            // An empty face is used first. After that, the easiest AI is replaced first. When
+            // every face holds a player, the joiner gets no face, but clients are still updated.
+            int nextEmptyFaceId = GetNextEmptyFaceId();
+
+            if (nextEmptyFaceId == -1)
+            {
+                nextEmptyFaceId = GetNextAIFaceId();
+            }
+
+            if (nextEmptyFaceId != -1)
+            {
+                PlayerPerFace[nextEmptyFaceId] = lobbyPlayer.slot;
+            }
+
+            UpdatePlayerPerFaceOnClients();
+        }
+
+        int FindPlayerFaceId(int playerSlotId)
+        {
+            // Returns the lowest matching face index, or -1 if none matches. Called with -1, it
+            // finds the first empty face.
+            for (int i = 0; i < PlayerPerFace.Length; i++)
+            {
+                if (PlayerPerFace[i] == playerSlotId)
+                {
+                    return i;
+                }
+            }
+
+            return -1;
+        }
+
+        void RemovePlayerFromFaces(int playerSlotId, int playerToUseInstead = -1)
+        {
+            int faceId = FindPlayerFaceId(playerSlotId);
+
+            if (faceId != -1)
+            {
+                PlayerPerFace[faceId] = playerToUseInstead;
+            }
+        }
+
+        int GetNextEmptyFaceId()
+        {
+            return FindPlayerFaceId(-1);
+        }
+
+        int GetNextAIFaceId()
+        {
+            int AIFaceId = FindPlayerFaceId(-2);
+
+            if (AIFaceId == -1)
+            {
+                AIFaceId = FindPlayerFaceId(-3);
+            }
+
+            if (AIFaceId == -1)
+            {
+                AIFaceId = FindPlayerFaceId(-4);
+            }
+
+            return AIFaceId;
+        }
+
+        public void UpdateGameOptionsOnClients()
+        {
+            // Sends the face list and then every match option, so a client can rebuild the full
+            // lobby state.
+            UpdatePlayerPerFaceOnClients();
+
+            LobbyPlayers.ForEach(lp =>
+            {
+                lp.CallRpcAccelerateBallChanged(AccelerateBall);
+                lp.CallRpcArenaIdChanged(ArenaId);
+                lp.CallRpcBallSpeedChanged(BallSpeed);
+                lp.CallRpcMultiBallChanged(MultiBall);
+                lp.CallRpcResetBallChanged(ResetBall);
+            });
+        }
+    }
+}
