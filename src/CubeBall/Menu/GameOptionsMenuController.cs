@@ -172,7 +172,7 @@ namespace CubeBall.Menu
 
 		public void FaceButtonClicked(int face)
 		{
-			LobbyPlayerController.LocalLobbyPlayerInstance.CallCmdToggleFace((Constants.Face)face);
+			LobbyPlayerController.LocalLobbyPlayerInstance.CmdToggleFace((Constants.Face)face);
 		}
 
 		public void StartButton()
@@ -183,33 +183,33 @@ namespace CubeBall.Menu
 
 		public void SpectatorButtonClicked()
 		{
-			LobbyPlayerController.LocalLobbyPlayerInstance.CallCmdToggleSpectatorMode();
+			LobbyPlayerController.LocalLobbyPlayerInstance.CmdToggleSpectatorMode();
 		}
 
 		public void ResetBallToggleChanged()
 		{
-			LobbyPlayerController.LocalLobbyPlayerInstance.CallCmdToggleResetBall(ResetBallToggle.isOn);
+			LobbyPlayerController.LocalLobbyPlayerInstance.CmdToggleResetBall(ResetBallToggle.isOn);
 		}
 
 		public void MultiBallToggleChanged()
 		{
-			LobbyPlayerController.LocalLobbyPlayerInstance.CallCmdToggleMultiBall(MultiBallToggle.isOn);
+			LobbyPlayerController.LocalLobbyPlayerInstance.CmdToggleMultiBall(MultiBallToggle.isOn);
 		}
 
 		public void ArenaButtonClicked()
 		{
-			LobbyPlayerController.LocalLobbyPlayerInstance.CallCmdChangeArenaType();
+			LobbyPlayerController.LocalLobbyPlayerInstance.CmdChangeArenaType();
 		}
 
 		public void BallSpeedSliderValueChanged()
 		{
 			BallSpeedValueText.text = BallSpeedSlider.value.ToString("F1");
-			LobbyPlayerController.LocalLobbyPlayerInstance.CallCmdChangeBallSpeed(BallSpeedSlider.value);
+			LobbyPlayerController.LocalLobbyPlayerInstance.CmdChangeBallSpeed(BallSpeedSlider.value);
 		}
 
 		public void AccelerateBallToggleChanged()
 		{
-			LobbyPlayerController.LocalLobbyPlayerInstance.CallCmdToggleAccelerateBall(AccelerateBallToggle.isOn);
+			LobbyPlayerController.LocalLobbyPlayerInstance.CmdToggleAccelerateBall(AccelerateBallToggle.isOn);
 		}
 	}
 }

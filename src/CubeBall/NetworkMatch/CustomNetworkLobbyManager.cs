@@ -78,7 +78,7 @@ namespace CubeBall.NetworkMatch
             var faceId = FindPlayerFaceId(playerSlotId);
 
             var gamePlayerToFace = gamePlayer.GetComponent<NetworkPlayerInitializer>();
-            gamePlayerToFace.NetworkFaceId = faceId;
+            gamePlayerToFace.FaceId = faceId;
 
             return true;
         }
@@ -107,7 +107,7 @@ namespace CubeBall.NetworkMatch
             {
                 // When a client lands back in the lobby, the local player asks the server to send
                 // all options and face assignments again.
-                LobbyPlayerController.LocalLobbyPlayerInstance.CallCmdUpdateGameOptionsOnClients();
+                LobbyPlayerController.LocalLobbyPlayerInstance.CmdUpdateGameOptionsOnClients();
             }
         }
 
@@ -169,9 +169,9 @@ namespace CubeBall.NetworkMatch
                 var aiInstance = Instantiate(AIPlayerPrefab);
                 var aiPlayerInitializer = aiInstance.GetComponent<NetworkAIInitializer>();
 
-                aiPlayerInitializer.NetworkFaceId = faceToCheck;
+                aiPlayerInitializer.FaceId = faceToCheck;
                 // A lower precision value goes with a harder AI: easy 2.5, medium 2, hard 1.5.
-                aiPlayerInitializer.NetworkPrecision = PlayerPerFace[faceToCheck] == -2 ? 2.5f
+                aiPlayerInitializer.Precision = PlayerPerFace[faceToCheck] == -2 ? 2.5f
                                                         : PlayerPerFace[faceToCheck] == -3 ? 2f : 1.5f;
 
                 NetworkServer.Spawn(aiInstance);
@@ -187,7 +187,7 @@ namespace CubeBall.NetworkMatch
                                                                      : $"Player {player + 1}")
                                                     .ToArray();
 
-            LobbyPlayers.ForEach(lp => lp.CallRpcPlayerPerFaceChanged(playerStringPerFace));
+            LobbyPlayers.ForEach(lp => lp.RpcPlayerPerFaceChanged(playerStringPerFace));
         }
 
         public void ToggleSpectatorMode(int playerSlotId)
@@ -202,21 +202,21 @@ namespace CubeBall.NetworkMatch
         {
             ResetBall = resetBall;
 
-            LobbyPlayers.ForEach(lp => lp.CallRpcResetBallChanged(resetBall));
+            LobbyPlayers.ForEach(lp => lp.RpcResetBallChanged(resetBall));
         }
 
         public void ToggleMultiBall(bool multiball)
         {
             MultiBall = multiball;
 
-            LobbyPlayers.ForEach(lp => lp.CallRpcMultiBallChanged(multiball));
+            LobbyPlayers.ForEach(lp => lp.RpcMultiBallChanged(multiball));
         }
 
         internal void ToggleAccelerateBall(bool accelerateBall)
         {
             AccelerateBall = accelerateBall;
 
-            LobbyPlayers.ForEach(lp => lp.CallRpcAccelerateBallChanged(accelerateBall));
+            LobbyPlayers.ForEach(lp => lp.RpcAccelerateBallChanged(accelerateBall));
         }
 
         public void ToggleArenaId()
@@ -224,14 +224,14 @@ namespace CubeBall.NetworkMatch
             // The arena flips between 0 and 1 only.
             ArenaId = ArenaId == 0 ? 1 : 0;
 
-            LobbyPlayers.ForEach(lp => lp.CallRpcArenaIdChanged(ArenaId));
+            LobbyPlayers.ForEach(lp => lp.RpcArenaIdChanged(ArenaId));
         }
 
         public void ChangeBallSpeed(float newSpeed)
         {
             BallSpeed = newSpeed;
 
-            LobbyPlayers.ForEach(lp => lp.CallRpcBallSpeedChanged(newSpeed));
+            LobbyPlayers.ForEach(lp => lp.RpcBallSpeedChanged(newSpeed));
         }
 
         string GetSceneNameForArenaId(int arenaId)
@@ -360,11 +360,11 @@ namespace CubeBall.NetworkMatch
 
             LobbyPlayers.ForEach(lp =>
             {
-                lp.CallRpcAccelerateBallChanged(AccelerateBall);
-                lp.CallRpcArenaIdChanged(ArenaId);
-                lp.CallRpcBallSpeedChanged(BallSpeed);
-                lp.CallRpcMultiBallChanged(MultiBall);
-                lp.CallRpcResetBallChanged(ResetBall);
+                lp.RpcAccelerateBallChanged(AccelerateBall);
+                lp.RpcArenaIdChanged(ArenaId);
+                lp.RpcBallSpeedChanged(BallSpeed);
+                lp.RpcMultiBallChanged(MultiBall);
+                lp.RpcResetBallChanged(ResetBall);
             });
         }
     }
