@@ -1,4 +1,4 @@
-// Stand-in for Unity's math types (Vector3, Quaternion, Ray, RaycastHit) and for Random and
+// Stand-in for Unity's math types (Vector3, Quaternion, Ray, RaycastHit, Mathf) and for Random and
 // Time, with real math and a fixed frame length.
 using System;
 
@@ -101,6 +101,14 @@ namespace UnityEngine
         public Vector3 normal { get; internal set; }
         public float distance { get; internal set; }
         public Collider collider { get; internal set; }
+    }
+
+    public static class Mathf
+    {
+        public static float Clamp(float value, float min, float max) => Math.Clamp(value, min, max);
+
+        public static float MoveTowards(float current, float target, float maxDelta) =>
+            Math.Abs(target - current) <= maxDelta ? target : current + Math.Sign(target - current) * maxDelta;
     }
 
     public static class Random

@@ -32,13 +32,8 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object => (T)(Object)World.Instantiate((GameObject)(Object)original);
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            var copy = World.Instantiate((GameObject)(Object)original);
-            copy.transform.position = position;
-            copy.transform.rotation = rotation;
-            return (T)(Object)copy;
-        }
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
+            (T)(Object)World.Instantiate((GameObject)(Object)original, position, rotation);
     }
 
     public sealed class GameObject : Object
