@@ -28,6 +28,9 @@ namespace UnityEngine
 
         public static void Destroy(Object obj, float t = 0) => World.Destroy((GameObject)obj, t);
 
+        public static T[] FindObjectsOfType<T>() where T : Object =>
+            World.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<T>()).ToArray();
+
         public static void DontDestroyOnLoad(Object target) => ((GameObject)target).persistent = true;
 
         public static T Instantiate<T>(T original) where T : Object => (T)(Object)World.Instantiate((GameObject)(Object)original);
