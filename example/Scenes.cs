@@ -58,7 +58,12 @@ namespace Example
         static GameObject Make(string name, GameObject parent = null, bool active = true)
         {
             var o = new GameObject(name);
-            if (parent != null) o.transform.parent = parent.transform;
+            if (parent != null)
+            {
+                o.transform.parent = parent.transform;
+                o.transform.localPosition = Vector3.zero;
+                o.transform.localRotation = Quaternion.identity;
+            }
             o.SetActive(active);
             return o;
         }

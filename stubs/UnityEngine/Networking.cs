@@ -206,7 +206,7 @@ namespace UnityEngine.Networking
         /// <summary>A frame after the load, once its Starts have run: the server's callbacks, then the client's.</summary>
         IEnumerator SceneChanged(string sceneName)
         {
-            yield return null;
+            yield return new WaitUntil(() => SceneManager.GetActiveScene().name == sceneName);
             var players = lobbySlots.Where(p => p != null).ToList();
             if (sceneName == lobbyScene)
             {
