@@ -38,7 +38,7 @@ namespace Example
                     Find<Slider>(args[0]).value = Number(args[1]);
                     break;
                 case "look":
-                    GvrViewer.Instance.HeadRotation = Quaternion.Euler(-Number(args[1]), Number(args[0]), 0);
+                    GvrViewer.HeadRotation = Quaternion.Euler(-Number(args[1]), Number(args[0]), 0);
                     break;
                 case "wait":
                     World.Run(Number(args[0]));

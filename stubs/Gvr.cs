@@ -9,8 +9,8 @@ public class GvrViewer : MonoBehaviour
 
     public bool VRModeEnabled { get; set; }
 
-    /// <summary>The device's head orientation; the host program sets it.</summary>
-    public Quaternion HeadRotation { get; set; } = Quaternion.identity;
+    /// <summary>The device's head orientation, which outlives scenes; the host program sets it.</summary>
+    public static Quaternion HeadRotation { get; set; } = Quaternion.identity;
 
     void Awake()
     {
@@ -30,7 +30,7 @@ public class GvrHead : MonoBehaviour
     void Update()
     {
         if (!trackRotation) return;
-        var head = GvrViewer.Instance.HeadRotation;
+        var head = GvrViewer.HeadRotation;
         if (target == null)
         {
             transform.localRotation = head;
