@@ -89,7 +89,7 @@ namespace Example
                 .Concat(Object.FindObjectsOfType<Selectable>().Where(s => !s.interactable).Select(s => $"{s.name}: can't be clicked"))
                 .Append($"camera at {Camera.main.transform.position}")
                 .Concat(Object.FindObjectsOfType<Collider>().Where(c => c.CompareTag("Player")).Select(p =>
-                    $"pad {p.name} on {p.transform.parent?.name} at {p.transform.position}{(p.GetComponent<Renderer>().enabled ? "" : " (hidden)")}"))
+                    $"pad {p.name} on {p.transform.parent?.name ?? "no face"} at {p.transform.position}{(p.GetComponent<Renderer>().enabled ? "" : " (hidden)")}"))
                 .Concat(BallController.Balls.Select(b => $"ball at {b.transform.position}"));
             return string.Join("\n", lines);
         }

@@ -21,7 +21,7 @@ namespace Example
                     var output = Commands.Run(line);
                     if (output != "") Console.WriteLine(output);
                 }
-                catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException)
+                catch (Exception e)
                 {
                     Console.WriteLine("error: " + e.Message);
                 }
