@@ -38,12 +38,12 @@ namespace Tests
         }
 
         /// <summary>Puts the ball somewhere with a velocity, as if it had bounced there, and lets it fly.</summary>
-        protected static void Throw(Vector3 from, Vector3 velocity, float seconds = 0.1f)
+        protected static void Throw(Vector3 from, Vector3 velocity)
         {
             var ball = BallController.Balls[0];
             ball.transform.position = from;
             ball.GetComponent<Rigidbody>().velocity = velocity;
-            World.Run(seconds);
+            World.Run(0.1f);
         }
     }
 }

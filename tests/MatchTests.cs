@@ -9,7 +9,7 @@ namespace Tests
 {
     public class MatchTests : GameTest
     {
-        static Vector3 Velocity(int ball = 0) => BallController.Balls[ball].GetComponent<Rigidbody>().velocity;
+        static Vector3 Velocity() => BallController.Balls[0].GetComponent<Rigidbody>().velocity;
 
         [Fact]
         public void TheMatchWaitsForReadyClientsThenCountsDownAndLaunchesAtTheLobbySpeed()
