@@ -66,9 +66,10 @@ namespace Tests
         [Fact]
         public void HostingOpensTheLobbyWithThisMachinesAddressAndBroadcasts()
         {
-            Run("click HostGameButton");
+            Run("click JoinGameButton 1 0 . 0 . 0 . 7 ConnectButton", "click MainMenuButton HostGameButton");
             Assert.Equal("<b>Right</b>\nPlayer 1", Text("RightButtonText"));
             Assert.Matches(@"^Server IP: (\d+\.){3}\d+$", Text("ServerIPText"));
+            Assert.NotEqual("Server IP: 10.0.0.7", Text("ServerIPText"));
             Assert.True(AutoconnectNetworkDiscovery.Instance.isServer);
         }
 

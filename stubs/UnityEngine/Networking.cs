@@ -89,6 +89,7 @@ namespace UnityEngine.Networking
 
         public void StartHost()
         {
+            networkAddress = "localhost";
             NetworkServer.active = true;
             OnStartServer();
             ConnectLocalClient();
