@@ -14,10 +14,9 @@ namespace Example
 {
     public static class Commands
     {
-        /// <summary>Clears the engine, loads StartScene and runs until the main menu shows.</summary>
+        /// <summary>Loads StartScene and runs until the main menu shows.</summary>
         public static void Start()
         {
-            World.Reset();
             SceneManager.LoadScene("StartScene");
             World.Run(0.1f);
         }

@@ -18,7 +18,11 @@ namespace Tests
     {
         static GameTest() => Scenes.Register();
 
-        protected GameTest() => Commands.Start();
+        protected GameTest()
+        {
+            World.Reset();
+            Commands.Start();
+        }
 
         protected static string Run(params string[] lines) => string.Join("\n", lines.Select(Commands.Run).Where(o => o != ""));
 

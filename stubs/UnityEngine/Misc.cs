@@ -1,7 +1,8 @@
-// Stand-in for Unity's Camera, renderers, materials, PlayerPrefs (kept in memory) and the
+// Stand-in for Unity's Camera, renderers, materials, PlayerPrefs (kept in a plain file) and the
 // coroutine yield instructions.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 
 namespace UnityEngine
@@ -28,14 +29,42 @@ namespace UnityEngine
     {
     }
 
+    /// <summary>
+    /// Kept between launches in one file in the user's local application data folder, a line
+    /// "int|string, key, value" (tab-separated) each: read at the first use, written at each Set.
+    /// </summary>
     public static class PlayerPrefs
     {
-        internal static readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        static string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData,
+            Environment.SpecialFolderOption.Create), "unity-player-prefs");
+        static Dictionary<string, string> values;
 
-        public static int GetInt(string key, int defaultValue) => values.TryGetValue(key, out var v) ? (int)v : defaultValue;
-        public static void SetInt(string key, int value) => values[key] = value;
-        public static string GetString(string key, string defaultValue) => values.TryGetValue(key, out var v) ? (string)v : defaultValue;
-        public static void SetString(string key, string value) => values[key] = value;
+        public static int GetInt(string key, int defaultValue) => Get("int\t" + key) is string v ? int.Parse(v) : defaultValue;
+        public static void SetInt(string key, int value) => Set("int\t" + key, value.ToString());
+        public static string GetString(string key, string defaultValue) => Get("string\t" + key) ?? defaultValue;
+        public static void SetString(string key, string value) => Set("string\t" + key, value);
+
+        /// <summary>Forgets every value and keeps the next ones in memory only, never in the file.</summary>
+        internal static void Forget()
+        {
+            values = new Dictionary<string, string>();
+            file = null;
+        }
+
+        static string Get(string key)
+        {
+            values ??= File.Exists(file)
+                ? File.ReadAllLines(file).Select(l => l.Split('\t', 3)).ToDictionary(p => p[0] + "\t" + p[1], p => p[2])
+                : new Dictionary<string, string>();
+            return values.GetValueOrDefault(key);
+        }
+
+        static void Set(string key, string value)
+        {
+            Get(key);
+            values[key] = value;
+            if (file != null) File.WriteAllLines(file, values.Select(p => p.Key + "\t" + p.Value));
+        }
     }
 
     public class YieldInstruction
