@@ -81,12 +81,14 @@ namespace Example
             return "";
         }
 
-        /// <summary>Every active text, every button that can't be clicked, the camera, the pads and the balls.</summary>
+        /// <summary>Every active text, toggle and button that can't be clicked, where the camera is and looks, the pads and the balls.</summary>
         static string Show()
         {
+            var camera = Camera.main.transform;
             var lines = Object.FindObjectsOfType<Text>().Select(t => $"{t.name}: {t.text.Replace("\n", " / ")}")
+                .Concat(Object.FindObjectsOfType<Toggle>().Select(t => $"{t.name}: {(t.isOn ? "on" : "off")}"))
                 .Concat(Object.FindObjectsOfType<Selectable>().Where(s => !s.interactable).Select(s => $"{s.name}: can't be clicked"))
-                .Append($"camera at {Camera.main.transform.position}")
+                .Append($"camera at {camera.position} looking {camera.forward}")
                 .Concat(Object.FindObjectsOfType<Collider>().Where(c => c.CompareTag("Player")).Select(p =>
                     $"pad {p.name} on {p.transform.parent?.name ?? "no face"} at {p.transform.position}{(p.GetComponent<Renderer>().enabled ? "" : " (hidden)")}"))
                 .Concat(BallController.Balls.Select(b => $"ball at {b.transform.position}"));
