@@ -81,7 +81,10 @@ namespace Example
             return "";
         }
 
-        /// <summary>Every active text, toggle and button that can't be clicked, where the camera is and looks, the pads and the balls.</summary>
+        /// <summary>
+        /// Every active text and toggle, every button that can't be clicked, where the camera is and
+        /// looks, the pads and the balls.
+        /// </summary>
         static string Show()
         {
             var camera = Camera.main.transform;

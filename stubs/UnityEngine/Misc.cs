@@ -39,9 +39,13 @@ namespace UnityEngine
             Environment.SpecialFolderOption.Create), "unity-player-prefs");
         static Dictionary<string, string> values;
 
-        public static int GetInt(string key, int defaultValue) => Get("int\t" + key) is string v ? int.Parse(v) : defaultValue;
+        static Dictionary<string, string> Values => values ??= File.Exists(file)
+            ? File.ReadAllLines(file).Select(l => l.Split('\t', 3)).ToDictionary(p => p[0] + "\t" + p[1], p => p[2])
+            : new Dictionary<string, string>();
+
+        public static int GetInt(string key, int defaultValue) => Values.GetValueOrDefault("int\t" + key) is string v ? int.Parse(v) : defaultValue;
         public static void SetInt(string key, int value) => Set("int\t" + key, value.ToString());
-        public static string GetString(string key, string defaultValue) => Get("string\t" + key) ?? defaultValue;
+        public static string GetString(string key, string defaultValue) => Values.GetValueOrDefault("string\t" + key) ?? defaultValue;
         public static void SetString(string key, string value) => Set("string\t" + key, value);
 
         /// <summary>Forgets every value and keeps the next ones in memory only, never in the file.</summary>
@@ -51,18 +55,9 @@ namespace UnityEngine
             file = null;
         }
 
-        static string Get(string key)
-        {
-            values ??= File.Exists(file)
-                ? File.ReadAllLines(file).Select(l => l.Split('\t', 3)).ToDictionary(p => p[0] + "\t" + p[1], p => p[2])
-                : new Dictionary<string, string>();
-            return values.GetValueOrDefault(key);
-        }
-
         static void Set(string key, string value)
         {
-            Get(key);
-            values[key] = value;
+            Values[key] = value;
             if (file != null) File.WriteAllLines(file, values.Select(p => p.Key + "\t" + p.Value));
         }
     }
