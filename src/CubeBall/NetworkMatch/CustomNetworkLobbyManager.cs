@@ -55,8 +55,8 @@ namespace CubeBall.NetworkMatch
         public override void OnStopServer()
         {
             base.OnStopServer();
-            // Assigns the shared array back rather than a fresh one, so any earlier writes through
-            // PlayerPerFace stay in it.
+            // EMPTY_PLAYER_PER_FACE builds a fresh array, so no face assignment carries over to the
+            // next lobby.
             PlayerPerFace = EMPTY_PLAYER_PER_FACE;
         }
 

@@ -211,7 +211,7 @@ namespace CubeBall.NetworkMatch {
 
 		[Server]
 		private void OnBallCollisionWithPad(BallController ball, ContactPoint contact, Collision col) {
-			RpcExplosion(contact.point, contact.otherCollider.transform.rotation, false);
+			RpcExplosion(contact.point, contact.otherCollider.transform.rotation, true);
 
 			var player = col.gameObject;
 			var playerScore = GetScoreForPlayer(player);
@@ -265,8 +265,12 @@ namespace CubeBall.NetworkMatch {
 		#region client rpcs
 		[ClientRpc]
 		private void RpcAccelerateBall(uint ballNetId) {
+			// On the host the balls are the server's own, which AccelerateBall has already sped up.
+			if (isServer) {
+				return;
+			}
 			var balls = GameObject.FindGameObjectsWithTag("Ball")
-				.Where(ball => ball.GetComponent<NetworkIdentity>().netId == netId)
+				.Where(ball => ball.GetComponent<NetworkIdentity>().netId.Value == ballNetId)
 				.Select(ball => ball.GetComponent<BallController>());
 			balls.ForEach(ball => {
 				ball.Accelerate();
