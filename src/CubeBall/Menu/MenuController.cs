@@ -29,6 +29,16 @@ namespace CubeBall.Menu
 			manager.OnLobbyClientDisconnected.AddListener(OnDisconnect);
 		}
 
+		void OnDestroy()
+		{
+			// The manager outlives the menu scene, so the listeners added in Start are removed here.
+			var manager = CustomNetworkLobbyManager.Instance;
+			if (manager == null) return;
+
+			manager.OnLobbyClientConnected.RemoveListener(OnClientConnect);
+			manager.OnLobbyClientDisconnected.RemoveListener(OnDisconnect);
+		}
+
 		public void OnClientConnect()
 		{
 			ChangeMenu(GameOptionsMenu);
@@ -47,6 +57,8 @@ namespace CubeBall.Menu
 		private void ResetMenu()
 		{
 			ChangeMenu(MainMenu);
+			// As in Start, without a lobby manager there is nothing to stop.
+			if (CustomNetworkLobbyManager.Instance == null) return;
 			// Both server and client are stopped, so one path covers host and client, and
 			// discovery broadcasting stops too.
 			CustomNetworkLobbyManager.Instance.StopServer();
