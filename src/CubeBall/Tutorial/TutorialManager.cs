@@ -159,8 +159,8 @@ namespace CubeBall.Tutorial
                 };
             Ball.Collided += ballCollisionDelegate;
             Ball.MoveToBack();
-            // Ends once the count exceeds 5, so on the sixth touch without a miss.
-            while (touchCount <= 5)
+            // Ends on the fifth touch without a miss, as the text asks.
+            while (touchCount < 5)
             {
                 yield return new WaitForFixedUpdate();
                 if (!faceHasBeenTouched) {
