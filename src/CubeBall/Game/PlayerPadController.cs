@@ -29,7 +29,7 @@ namespace CubeBall.Game
 			FaceId = faceId;
 
 			// A face id of -1 marks a spectator, which has no face to attach to.
-			if (FaceId == -1)
+			if (FaceId == Constants.NO_FACE)
 			{
 				InitSpectator();
 				return;

@@ -100,12 +100,12 @@ namespace CubeBall.Menu
 				// label unchanged.
 				switch (value)
 				{
-					case 0:
+					case Constants.ARENA_TYPE_SMALL:
 						_arenaId = value;
 						ArenaTypeButton.GetComponentInChildren<Text>().text = "Small";
 						break;
 
-					case 1:
+					case Constants.ARENA_TYPE_BIG:
 						_arenaId = value;
 						ArenaTypeButton.GetComponentInChildren<Text>().text = "Big";
 						break;

@@ -15,7 +15,7 @@ namespace CubeBall.Menu
 
 		public string ServerIp
 		{
-			get { return PlayerPrefs.GetString(SERVER_IP_PREF_KEY, string.Empty); }
+			get { return PlayerPrefs.GetString(SERVER_IP_PREF_KEY, SERVER_IP_PREF_DEFAULT_VALUE); }
 			set { PlayerPrefs.SetString(SERVER_IP_PREF_KEY, value); }
 		}
 

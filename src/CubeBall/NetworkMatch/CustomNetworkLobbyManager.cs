@@ -128,7 +128,7 @@ namespace CubeBall.NetworkMatch
                 .Where(playerSlotId => playerSlotId >= 0 && !lobbySlots.Any(lp => lp != null && lp.slot == playerSlotId))
                 .ForEach(playerSlotId =>
                 {
-                    RemovePlayerFromFaces(playerSlotId, -1);
+                    RemovePlayerFromFaces(playerSlotId, FACE_EMPTY);
                 });
 
             UpdatePlayerPerFaceOnClients();
@@ -146,7 +146,7 @@ namespace CubeBall.NetworkMatch
             MultiBall = false;
             AccelerateBall = false;
             BallSpeed = 5f;
-            ArenaId = 0;
+            ArenaId = ARENA_TYPE_SMALL;
 
             SceneManager.LoadScene(lobbyScene);
         }
@@ -161,7 +161,7 @@ namespace CubeBall.NetworkMatch
             for (byte faceToCheck = 0; faceToCheck < PlayerPerFace.Length; faceToCheck++)
             {
                 // Only AI faces spawn an opponent. Empty faces and player faces are skipped.
-                if (PlayerPerFace[faceToCheck] != -2 && PlayerPerFace[faceToCheck] != -3 && PlayerPerFace[faceToCheck] != -4)
+                if (PlayerPerFace[faceToCheck] != FACE_AI_EASY && PlayerPerFace[faceToCheck] != FACE_AI_MEDIUM && PlayerPerFace[faceToCheck] != FACE_AI_HARD)
                 {
                     continue;
                 }
@@ -171,8 +171,8 @@ namespace CubeBall.NetworkMatch
 
                 aiPlayerInitializer.FaceId = faceToCheck;
                 // A lower precision value goes with a harder AI: easy 2.5, medium 2, hard 1.5.
-                aiPlayerInitializer.Precision = PlayerPerFace[faceToCheck] == -2 ? 2.5f
-                                                        : PlayerPerFace[faceToCheck] == -3 ? 2f : 1.5f;
+                aiPlayerInitializer.Precision = PlayerPerFace[faceToCheck] == FACE_AI_EASY ? 2.5f
+                                                        : PlayerPerFace[faceToCheck] == FACE_AI_MEDIUM ? 2f : 1.5f;
 
                 NetworkServer.Spawn(aiInstance);
             }
@@ -180,10 +180,10 @@ namespace CubeBall.NetworkMatch
 
         void UpdatePlayerPerFaceOnClients()
         {
-            var playerStringPerFace = PlayerPerFace.Select(player => player == -1 ? "Empty"
-                                                                     : player == -2 ? "AI\n(easy)"
-                                                                     : player == -3 ? "AI\n(medium)"
-                                                                     : player == -4 ? "AI\n(hard)"
+            var playerStringPerFace = PlayerPerFace.Select(player => player == FACE_EMPTY ? "Empty"
+                                                                     : player == FACE_AI_EASY ? "AI\n(easy)"
+                                                                     : player == FACE_AI_MEDIUM ? "AI\n(medium)"
+                                                                     : player == FACE_AI_HARD ? "AI\n(hard)"
                                                                      : $"Player {player + 1}")
                                                     .ToArray();
 
@@ -194,7 +194,7 @@ namespace CubeBall.NetworkMatch
         {
             // The default replacement -1 leaves the player's face empty. If the player held no
             // face, nothing changes, but clients are still updated.
-            RemovePlayerFromFaces(playerSlotId, -1);
+            RemovePlayerFromFaces(playerSlotId, FACE_EMPTY);
             UpdatePlayerPerFaceOnClients();
         }
 
@@ -222,7 +222,7 @@ namespace CubeBall.NetworkMatch
         public void ToggleArenaId()
         {
             // The arena flips between 0 and 1 only.
-            ArenaId = ArenaId == 0 ? 1 : 0;
+            ArenaId = ArenaId == ARENA_TYPE_SMALL ? ARENA_TYPE_BIG : ARENA_TYPE_SMALL;
 
             LobbyPlayers.ForEach(lp => lp.RpcArenaIdChanged(ArenaId));
         }
@@ -238,9 +238,9 @@ namespace CubeBall.NetworkMatch
         {
             switch (arenaId)
             {
-                case 1:
+                case ARENA_TYPE_BIG:
                     return BigArenaScene;
-                case 0:
+                case ARENA_TYPE_SMALL:
                     return SmallArenaScene;
                 default:
                     return playScene;
@@ -255,16 +255,16 @@ namespace CubeBall.NetworkMatch
             // player.
             switch (PlayerPerFace[(int)face])
             {
-                case -1: //Toggle PlayerPerFace State on click
-                    PlayerPerFace[(int)face] = -2;
+                case FACE_EMPTY: //Toggle PlayerPerFace State on click
+                    PlayerPerFace[(int)face] = FACE_AI_EASY;
                     break;
-                case -2:
-                    PlayerPerFace[(int)face] = -3;
+                case FACE_AI_EASY:
+                    PlayerPerFace[(int)face] = FACE_AI_MEDIUM;
                     break;
-                case -3:
-                    PlayerPerFace[(int)face] = -4;
+                case FACE_AI_MEDIUM:
+                    PlayerPerFace[(int)face] = FACE_AI_HARD;
                     break;
-                case -4:
+                case FACE_AI_HARD:
                     // The clicker leaves any face they held, so that face becomes empty and one
                     // player never holds two faces.
                     RemovePlayerFromFaces(playerSlotId);
@@ -292,12 +292,12 @@ namespace CubeBall.NetworkMatch
             // every face holds a player, the joiner gets no face, but clients are still updated.
             int nextEmptyFaceId = GetNextEmptyFaceId();
 
-            if (nextEmptyFaceId == -1)
+            if (nextEmptyFaceId == NO_FACE)
             {
                 nextEmptyFaceId = GetNextAIFaceId();
             }
 
-            if (nextEmptyFaceId != -1)
+            if (nextEmptyFaceId != NO_FACE)
             {
                 PlayerPerFace[nextEmptyFaceId] = lobbyPlayer.slot;
             }
@@ -317,14 +317,14 @@ namespace CubeBall.NetworkMatch
                 }
             }
 
-            return -1;
+            return NO_FACE;
         }
 
-        void RemovePlayerFromFaces(int playerSlotId, int playerToUseInstead = -1)
+        void RemovePlayerFromFaces(int playerSlotId, int playerToUseInstead = FACE_EMPTY)
         {
             int faceId = FindPlayerFaceId(playerSlotId);
 
-            if (faceId != -1)
+            if (faceId != NO_FACE)
             {
                 PlayerPerFace[faceId] = playerToUseInstead;
             }
@@ -332,21 +332,21 @@ namespace CubeBall.NetworkMatch
 
         int GetNextEmptyFaceId()
         {
-            return FindPlayerFaceId(-1);
+            return FindPlayerFaceId(FACE_EMPTY);
         }
 
         int GetNextAIFaceId()
         {
-            int AIFaceId = FindPlayerFaceId(-2);
+            int AIFaceId = FindPlayerFaceId(FACE_AI_EASY);
 
-            if (AIFaceId == -1)
+            if (AIFaceId == NO_FACE)
             {
-                AIFaceId = FindPlayerFaceId(-3);
+                AIFaceId = FindPlayerFaceId(FACE_AI_MEDIUM);
             }
 
-            if (AIFaceId == -1)
+            if (AIFaceId == NO_FACE)
             {
-                AIFaceId = FindPlayerFaceId(-4);
+                AIFaceId = FindPlayerFaceId(FACE_AI_HARD);
             }
 
             return AIFaceId;

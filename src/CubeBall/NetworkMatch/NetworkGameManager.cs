@@ -24,7 +24,7 @@ namespace CubeBall.NetworkMatch {
 		public int SecondsBeforeReturnToLobby = 20;
 		public int ScoreToWin = 5;
 
-		private readonly PlayerScore[] _scorePerFace = new PlayerScore[6];
+		private readonly PlayerScore[] _scorePerFace = new PlayerScore[Constants.NB_FACES];
 		private GameObject[] _lastPlayerTouched;
 		private int _readyClientsCount;
 
@@ -80,9 +80,9 @@ namespace CubeBall.NetworkMatch {
 			var players = CustomNetworkLobbyManager.Instance.PlayerPerFace;
 			// Faces with no player (id -1) keep a null score; every loop over _scorePerFace has to
 			// skip nulls.
-			for (var i = 0; i < 6; i++) {
+			for (var i = 0; i < Constants.NB_FACES; i++) {
 				var playerConnectionId = players[i];
-				if (playerConnectionId == -1) {
+				if (playerConnectionId == Constants.FACE_EMPTY) {
 					continue;
 				}
 
@@ -143,7 +143,7 @@ namespace CubeBall.NetworkMatch {
 		private IEnumerator MatchFinishedCoroutine(int winnerFaceId) {
 			BallController.Balls.ForEach(b => b.CenterStopBall());
 
-			for (var faceId = 0; faceId < 6; faceId++) {
+			for (var faceId = 0; faceId < Constants.NB_FACES; faceId++) {
 				var playerScore = _scorePerFace[faceId];
 				if (playerScore == null) {
 					continue;
@@ -225,7 +225,7 @@ namespace CubeBall.NetworkMatch {
 
 		[Server]
 		private void UpdateAllScoreDisplays() {
-			for (var i = 0; i < 6; i++) {
+			for (var i = 0; i < Constants.NB_FACES; i++) {
 				var playerScore = _scorePerFace[i];
 				if (playerScore != null) {
 					RpcScoreChanged(i, playerScore.Points, playerScore.Missed, playerScore.Touched);
@@ -243,13 +243,13 @@ namespace CubeBall.NetworkMatch {
 		[Server]
 		private PlayerScore GetScoreForFaceObject(GameObject faceObject) {
 			var faceId = GetFaceObjectId(faceObject);
-			return faceId == -1 ? null : _scorePerFace[faceId];
+			return faceId == Constants.NO_FACE ? null : _scorePerFace[faceId];
 		}
 
 		[Server]
 		private PlayerScore GetScoreForPlayer(GameObject player) {
 			var faceId = GetPlayerFaceId(player);
-			return faceId == -1 ? null : _scorePerFace[faceId];
+			return faceId == Constants.NO_FACE ? null : _scorePerFace[faceId];
 		}
 
 		[Server]
@@ -309,7 +309,7 @@ namespace CubeBall.NetworkMatch {
 
 		private int GetPlayerFaceId(GameObject player) {
 			if (player == null) {
-				return -1;
+				return Constants.NO_FACE;
 			}
 			// A pad's face is given by the name of its parent transform, looked up in
 			// Constants.FacesNames; an unknown name gives -1.
