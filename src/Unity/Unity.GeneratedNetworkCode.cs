@@ -1,9 +1,7 @@
-using System.Runtime.InteropServices;
 using UnityEngine.Networking;
 
 namespace Unity
 {
-    [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
     public class GeneratedNetworkCode
     {
         /// <summary>
@@ -17,8 +15,8 @@ namespace Unity
             {
                 return new string[0];
             }
-            string[] array = new string[(int)num];
-            for (int i = 0; i < (int)num; i++)
+            string[] array = new string[num];
+            for (int i = 0; i < num; i++)
             {
                 array[i] = reader.ReadString();
             }
@@ -39,7 +37,7 @@ namespace Unity
             writer.Write(size);
             for (ushort i = 0; i < size; ++i)
             {
-                writer.Write(value[(int)i]);
+                writer.Write(value[i]);
             }
         }
     }

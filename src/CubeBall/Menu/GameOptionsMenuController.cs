@@ -61,9 +61,8 @@ namespace CubeBall.Menu
 		private static string GetLocalIPAddress()
 		{
 			var host = Dns.GetHostEntry(Dns.GetHostName());
-			IPAddress[] addressList = host.AddressList;
 			// Only IPv4 is used; "unknown" is returned when the host has no IPv4 address.
-			var localAddress = addressList.FirstOrDefault(ip => ip.AddressFamily == AddressFamily.InterNetwork);
+			var localAddress = host.AddressList.FirstOrDefault(ip => ip.AddressFamily == AddressFamily.InterNetwork);
 			return localAddress == null ? "unknown" : localAddress.ToString();
 		}
 

@@ -53,10 +53,10 @@ namespace CubeBall.NetworkMatch {
 		[Server]
 		private IEnumerator InitBallsCoroutine() {
 			var balls = CustomNetworkLobbyManager.Instance.MultiBall ? new[] {
-				Instantiate(BallPrefab, new Vector3(-0.5f, -0.5f, -0.5f), Quaternion.identity) as GameObject,
-				Instantiate(BallPrefab, new Vector3(0.5f, 0.5f, 0.5f), Quaternion.identity) as GameObject
+				Instantiate(BallPrefab, new Vector3(-0.5f, -0.5f, -0.5f), Quaternion.identity),
+				Instantiate(BallPrefab, new Vector3(0.5f, 0.5f, 0.5f), Quaternion.identity)
 			} : new[] {
-				Instantiate(BallPrefab, Vector3.zero, Quaternion.identity) as GameObject
+				Instantiate(BallPrefab, Vector3.zero, Quaternion.identity)
 			};
 
 			balls.ForEach(NetworkServer.Spawn);
@@ -313,10 +313,7 @@ namespace CubeBall.NetworkMatch {
 			}
 			// A pad's face is given by the name of its parent transform, looked up in
 			// Constants.FacesNames; an unknown name gives -1.
-			var padTransform = player.transform.parent;
-			var faceName = padTransform.name;
-			var faceId = Array.IndexOf(Constants.FacesNames, faceName);
-			return faceId;
+			return Array.IndexOf(Constants.FacesNames, player.transform.parent.name);
 		}
 
 		private int GetFaceObjectId(GameObject faceObject) {

@@ -6,7 +6,7 @@ namespace CubeBall.Tools
         /// Values index FacesNames and FacesObjectsNames, so all three must keep the same order and
         /// NB_FACES entries.
         /// </summary>
-        public enum Face : int
+        public enum Face
         {
             Right,
             Left,
