@@ -77,8 +77,8 @@ namespace CubeBall.NetworkMatch
             // replaced by the game player.
             var faceId = FindPlayerFaceId(playerSlotId);
 
-            var gamePlayerToFace = gamePlayer.GetComponent<NetworkPlayerInitializer>();
-            gamePlayerToFace.FaceId = faceId;
+            var gamePlayerInitializer = gamePlayer.GetComponent<NetworkPlayerInitializer>();
+            gamePlayerInitializer.FaceId = faceId;
 
             return true;
         }

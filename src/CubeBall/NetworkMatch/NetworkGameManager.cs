@@ -81,8 +81,8 @@ namespace CubeBall.NetworkMatch {
 			// Faces with no player (id -1) keep a null score; every loop over _scorePerFace has to
 			// skip nulls.
 			for (var i = 0; i < Constants.NB_FACES; i++) {
-				var playerConnectionId = players[i];
-				if (playerConnectionId == Constants.FACE_EMPTY) {
+				var playerSlotId = players[i];
+				if (playerSlotId == Constants.FACE_EMPTY) {
 					continue;
 				}
 
